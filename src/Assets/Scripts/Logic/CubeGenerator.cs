@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+namespace Assets.Scripts.Logic
+{
+    public class CubeGenerator {
+        System.Random ran;
+
+        public CubeGenerator() {
+            ran = new System.Random();
+        }
+
+        public Cube GeneraterCube() {
+            return new Cube((CubeType)ran.Next(0, 6));
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using UnityEngine;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System;
+using Assets.Scripts.utility.Singleton;
+namespace Assets.Scripts.SavaData
+{
+    [System.Serializable]
+    public class PlayerEntryData
+	{
+        public string name;
+        public bool ReNameChance;
+        public int top;
+        public int cnt;
+    	public PlayerEntryData(string put_name, bool put_ReName, int put_top, int put_cnt)
+        {
+            top = put_top;
+            cnt = put_cnt;
+            name = put_name;
+            ReNameChance = put_ReName;
+        }
+	}
+
+    sealed class LeaderboardDataBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == typeof(List<PlayerEntryData>) || type == typeof(PlayerEntryData) || type == typeof(PlayerEntryData[]))
+            {
+                return type;
+            }
+            throw new SerializationException("Unexpected type in leaderboard data: " + typeName);
+        }
+    }
+
+    public class LeaderboardDataCom : TSingleton<LeaderboardDataCom>
+    {
+        protected List<PlayerEntryData> data;
+
+
+        private LeaderboardDataCom()
+        {
+            string dataPath = Application.persistentDataPath + "/LeaderboardData.fun";
+            Debug.Log(Application.persistentDataPath + "/LeaderboardData.fun");
+            if (File.Exists(dataPath))
+            {
+                BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new LeaderboardDataBinder();
+
+                FileStream file = new FileStream(dataPath, FileMode.Open);
+                Debug.Log(file);
+
+                data = bf.Deserialize(file) as List<PlayerEntryData>;
+                file.Close();
+            }
+            else 
+            {
+                Debug.Log("还未有数据  "+ dataPath);
+                data = new List<PlayerEntryData>();
+            }
+        }
+
+        public  int AddData( int cnt)
+        {
+            int rank = GetRank(cnt);
+            if(rank< 10)
+            {
+                PlayerEntryData TData = new PlayerEntryData("player", true, rank, cnt);
+                data.Add(TData);
+                TData.name = "player" + data.Count;
+                UpDataRank();
+                SaveData();
+                return rank;
+            }
+            return rank;
+        }
+
+        public List<PlayerEntryData> GetData
+        { 
+            get { return data; }
+        }
+
+        public int GetRank(int cnt)
+        {
+            List<int> tempRank = new List<int>();
+            int return_cnt = 0;
+            for (int i = 0; i < data.Count; i++)
+            {
+                tempRank.Add(data[i].cnt);
+            }
+            tempRank.Sort((x, y) => -x.CompareTo(y));
+            for (int i = 0; i < (tempRank.Count); i++)
+            {
+                if (tempRank[i] < cnt)
+                {
+                    return_cnt = i;
+                    break;
+                }
+                else if (i == (tempRank.Count - 1))
+                {
+                    return_cnt = i + 1;
+                }
+            }
+            return_cnt++;
+            Debug.Log("return_cnt = " + return_cnt);
+         
+            return return_cnt;
+        }
+
+        protected void UpDataRank()
+        {
+            List<(int index, int cnt)> tempRank = new List<(int index, int cnt)>();
+            for (int i = 0; i < data.Count; i++)
+            {
+                tempRank.Add((i, data[i].cnt));
+            }
+            tempRank.Sort((x, y) => -x.cnt.CompareTo(y.cnt));
+ 
+            for (int i = 0; i < tempRank.Count; i++)
+            {
+                data[tempRank[i].index].top = (i + 1);
+            }
+        }
+
+        protected void SaveData()
+        {
+            BinaryFormatter bf = new BinaryFormatter();
+
+            FileStream file = new FileStream(Application.persistentDataPath + "/LeaderboardData.fun", FileMode.Create);
+            Debug.Log(file);
+
+            bf.Serialize(file, data);
+            file.Close();
+        }
+        public void UpDataName(int inx, string ReName)
+        {
+            data[inx].ReNameChance = false;
+            data[inx].name = ReName;
+            SaveData();
+        }
+    }
+}
