@@ -248,7 +248,7 @@ namespace Assets.Scripts.managers.gamemgr
         private void OnRequestGameReplay(ReplayType replayType)
         {
             ReplayData replayData = null;
-            if (replayType == ReplayType.Normal)
+            if (replayType == ReplayType.NormalReplay)
             {
                 replayData = TSingleton<LocalDataManager>.Instance.ReadLocalData<ReplayData>("ReplayData");
             }
@@ -268,7 +268,7 @@ namespace Assets.Scripts.managers.gamemgr
         public bool HaveOnRequestGameReplay(ReplayType replayType)
         {
             ReplayData replayData = null;
-            if (replayType == ReplayType.Normal)
+            if (replayType == ReplayType.NormalReplay)
             {
                 replayData = TSingleton<LocalDataManager>.Instance.ReadLocalData<ReplayData>("ReplayData");
             }

@@ -1,7 +1,6 @@
 using Assets.Scripts.Guide;
 using Assets.Scripts.Guide.LogicGuideNode;
 using Assets.Scripts.Logic;
-using Assets.Scripts.UI.Windows.Game;
 using Assets.Scripts.utility.CommonInterface;
 using Assets.Scripts.utility.Singleton;
 using Core.Events;

@@ -73,7 +73,7 @@ namespace Assets.Scripts.managers.localdatamgr
             }
 
         }
-        public T ReadLocalData<T>(string key, T defaultValue)
+        public T ReadLocalData<T>(string key, T defaultValue = default)
         {
             object val = null;
 

@@ -9,6 +9,7 @@ using Assets.Scripts.utility.Singleton;
 using Core.Events;
 using UnityEngine;
 using UnityEngine.UI;
+using Color = UnityEngine.Color;
 
 namespace Assets.Scripts.panel.GameOverPanel
 {

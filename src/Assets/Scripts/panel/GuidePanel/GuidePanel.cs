@@ -1,5 +1,4 @@
 using Assets.Scripts.managers.uimgr;
-using Assets.Scripts.managers.userdatamgr;
 using Assets.Scripts.utility.CommonMethod;
 using Assets.Scripts.utility.Singleton;
 using Core.Events;
@@ -8,7 +7,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Assets.Scripts.managers.gamemgr;
 using Ad;
-using Assets.Scripts.managers.tips;
 using EventType = Core.Events.EventType;
 
 namespace Assets.Scripts.panel.GuidePanel
