@@ -118,7 +118,7 @@ namespace UnityEngine
                 MonoBehaviour mb = c as MonoBehaviour;
                 if ((object)mb != null && mb.awoken && mb.gameObject.live)
                 {
-                    Stop(mb, mb.isActiveAndEnabled);
+                    DestroyBehaviour(mb, mb.isActiveAndEnabled);
                 }
                 c.gameObject.components.Remove(c);
             }
@@ -130,7 +130,7 @@ namespace UnityEngine
                 }
                 if (go.live)
                 {
-                    Walk(go, false, g => ForBehaviours(g, b => b.awoken, b => Stop(b, false)));
+                    Walk(go, false, g => ForBehaviours(g, b => b.awoken, b => DestroyBehaviour(b, false)));
                 }
                 if (go.transform.m_Parent != null)
                 {
@@ -147,7 +147,7 @@ namespace UnityEngine
             o.gone = true;
         }
 
-        private static void Stop(MonoBehaviour b, bool disable)
+        private static void DestroyBehaviour(MonoBehaviour b, bool disable)
         {
             if (disable)
             {
