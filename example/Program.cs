@@ -200,7 +200,7 @@ public static class Program
         RectTransform rt = t as RectTransform;
         bool anchored = rt != null && (rt.anchorMin.x != 0.5f || rt.anchorMin.y != 0.5f || rt.anchorMax.x != 0.5f || rt.anchorMax.y != 0.5f);
         return (text != null ? " \"" + (text.text ?? "").Replace("\n", "\\n") + "\"" : "")
-            + (image != null ? " [" + (image.sprite != null ? image.sprite.name : "none") + " a=" + R(image.color.a, 2) + "]" : "")
+            + (image != null ? " [" + (image.sprite != null ? image.sprite.name : "none") + " a=" + R(image.color.a, 2) + (image.color.r < 1 ? " grey" : "") + "]" : "")
             + (scaler != null ? " match=" + R(scaler.matchWidthOrHeight, 3) : "")
             + (t.localScale.x != 1 ? " scale=" + R(t.localScale.x, 3) : "")
             + (anchored ? " anchors=(" + R(rt.anchorMin.x, 3) + "," + R(rt.anchorMin.y, 3) + ")-(" + R(rt.anchorMax.x, 3) + "," + R(rt.anchorMax.y, 3) + ")" : "");

@@ -572,6 +572,7 @@ namespace Assets.Scripts.Logic
         public void TryRecoverToLastGame(GameSaveData saveData, ReplayData _replayData, BravoMomentReplayData _bravoMomentData)
         {
             TryRecoverToLastGame(saveData);
+            UpdateSaveData();
             replayData.CopyFrom(_replayData);
             bravoMomentReplayData.CopyFrom(_bravoMomentData);
         }
@@ -882,16 +883,17 @@ namespace Assets.Scripts.Logic
                 }
             }
             Cube curCube = new Cube(CubeType.Blue_Yellow_Red);
-            cubeExpander.SetCurCube(curCube);
 
             Cube nextCube = new Cube(CubeType.Blue_Yellow_Red);
             cubeExpander.SetNextCube(nextCube);
+            cubeExpander.SetCurCube(curCube);
 
             // 获得一个cube后，就要保存棋盘状态
             reverter.OnFirstRound();
             EventManager.Instance.SendEvent(EventType.UI_OnCubeChange, curCube, nextCube, CubeChangeType.Init);
             Debug.Log("有执行吗");
             UpdateSaveData();
+            SaveReplayData();
             EventManager.Instance.SendEvent(EventType.Logic_RequestSaveGameData);
         }
 

@@ -22,6 +22,11 @@ namespace Assets.Scripts.panel.ReplayPanel
         public override void OnUICreate()
         {
             base.OnUICreate();
+            // Taps on the replayed board would go to GameLogic and change the replay.
+            for (int i = 0; i < 81; ++i)
+            {
+                this.GetGridObj(i).GetComponent<Button>().onClick.RemoveAllListeners();
+            }
             CommonMethod.FindGameObjByName(base.gameObject, "PauseBtn").GetComponent<Button>().onClick.AddListener(this.OnPauseBtnClick);
             CommonMethod.FindGameObjByName(base.gameObject, "SpeedBtn").GetComponent<Button>().onClick.AddListener(this.OnSpeedBtnClick);
             CommonMethod.FindGameObjByName(base.gameObject, "EndBtn").GetComponent<Button>().onClick.AddListener(this.OnEndBtnClick);
