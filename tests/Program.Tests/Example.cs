@@ -18,7 +18,8 @@ namespace Program.Tests
             return dir;
         }
 
-        public static string Run(string dataDir, string script, string args = "")
+        /// <summary>The printed screen; with withLog, the game's log (standard error) follows it.</summary>
+        public static string Run(string dataDir, string script, string args = "", bool withLog = false)
         {
             var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "example.dll")}\" --data \"{dataDir}\" {args}")
             {
@@ -35,8 +36,7 @@ namespace Program.Tests
                 process.StandardInput.Close();
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                error.Wait();
-                return output;
+                return withLog ? output + error.Result : output;
             }
         }
 
