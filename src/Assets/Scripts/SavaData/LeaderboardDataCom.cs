@@ -66,7 +66,7 @@ namespace Assets.Scripts.SavaData
         public  int AddData( int cnt)
         {
             int rank = GetRank(cnt);
-            if(rank< 10)
+            if(rank<= 10)
             {
                 PlayerEntryData TData = new PlayerEntryData("player", true, rank, cnt);
                 data.Add(TData);

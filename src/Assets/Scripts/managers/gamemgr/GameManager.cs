@@ -132,7 +132,7 @@ namespace Assets.Scripts.managers.gamemgr
         {
             int curScore = gameLogic.GetTotalScore();
             int rank = TSingleton<LeaderboardDataCom>.Instance.AddData(curScore);
-            bool highScore = rank < 10;
+            bool highScore = rank <= 10;
             //保存最高分
             if (highScore)
             {
