@@ -97,8 +97,6 @@ namespace UnityEngine
 
         public void CancelInvoke() => invokes.Clear();
 
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.Key == methodName);
-
         internal void RunInvokes()
         {
             double now = Time.exactTime + 1e-6;

@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; } = StandIn.FrameTime;
 
-        public static float unscaledDeltaTime => StandIn.FrameTime;
-
         public static float time => (float)exactTime;
 
         public static float timeScale { get; set; } = 1f;
@@ -75,8 +73,6 @@ namespace UnityEngine
         private static bool up;
 
         public static Vector3 mousePosition { get; private set; }
-
-        public static int touchCount => 0;
 
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
 

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     {
         public Vector3 position;
         public Color color;
-        public Vector2 uv0;
     }
 
     public class VertexHelper

@@ -21,11 +21,11 @@ namespace Assets.Scripts.managers.uimgr
         }
 
         /// <summary>
-        /// Destroys the panel, or with autoDestroy false hides it for UIManager to open again.
+        /// Destroys the panel, or with autoDestroy false only hides it.
         /// </summary>
         public virtual void Close(bool autoDestroy = true)
         {
-            TSingleton<UIManager>.Instance.OnUIClose(this, autoDestroy);
+            TSingleton<UIManager>.Instance.OnUIClose(this);
             foreach (uint id in delayExecIdList)
             {
                 TSingleton<TimerManager>.Instance.CancelDelayExec(id);

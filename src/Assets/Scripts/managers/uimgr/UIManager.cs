@@ -13,8 +13,6 @@ namespace Assets.Scripts.managers.uimgr
     {
         private Dictionary<string, GameObject> prefabDict = new Dictionary<string, GameObject>();
         private Dictionary<string, BaseUI> openUIDict = new Dictionary<string, BaseUI>();
-        // Closed with autoDestroy false: hidden, opened again without OnUICreate.
-        private Dictionary<string, BaseUI> keptUIDict = new Dictionary<string, BaseUI>();
 
         private UIManager()
         {
@@ -23,7 +21,6 @@ namespace Assets.Scripts.managers.uimgr
         public void Destroy()
         {
             openUIDict.Clear();
-            keptUIDict.Clear();
         }
 
         public GameObject OpenUI(string name, params object[] p)
@@ -31,21 +28,13 @@ namespace Assets.Scripts.managers.uimgr
             BaseUI ui;
             if (!openUIDict.TryGetValue(name, out ui) || ui == null)
             {
-                if (keptUIDict.TryGetValue(name, out ui) && ui != null)
+                ui = CreateUI(name);
+                if (ui == null)
                 {
-                    keptUIDict.Remove(name);
-                }
-                else
-                {
-                    ui = CreateUI(name);
-                    if (ui == null)
-                    {
-                        return null;
-                    }
+                    return null;
                 }
                 openUIDict[name] = ui;
             }
-            ui.gameObject.SetActive(true);
             ui.OnUIOpen(p);
             return ui.gameObject;
         }
@@ -69,24 +58,12 @@ namespace Assets.Scripts.managers.uimgr
             return null;
         }
 
-        internal void OnUIClose(BaseUI ui, bool autoDestroy)
+        internal void OnUIClose(BaseUI ui)
         {
-            if (ui.uiName == null)
-            {
-                return;
-            }
             BaseUI found;
-            if (openUIDict.TryGetValue(ui.uiName, out found) && found == ui)
+            if (ui.uiName != null && openUIDict.TryGetValue(ui.uiName, out found) && found == ui)
             {
                 openUIDict.Remove(ui.uiName);
-            }
-            if (keptUIDict.TryGetValue(ui.uiName, out found) && found == ui)
-            {
-                keptUIDict.Remove(ui.uiName);
-            }
-            if (!autoDestroy)
-            {
-                keptUIDict[ui.uiName] = ui;
             }
         }
 
