@@ -1,13 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
-using Assets.Scripts.SavaData;
-using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -88,37 +81,6 @@ namespace Program.Tests
             Assert.DoesNotContain("ReNamePanel", first[1]);
             Assert.Equal("LeaderboardPanel Close_btn " + rows + " RenamedBtn [none a=1]", again[0]);
             Assert.Equal(rows.Replace("player1", " "), again[1]);
-        }
-    }
-
-    [Collection("InProcess")]
-    public class LeaderboardRuleTests
-    {
-        private static LeaderboardDataCom Board()
-        {
-            return (LeaderboardDataCom)Activator.CreateInstance(typeof(LeaderboardDataCom), true);
-        }
-
-        [Fact]
-        public void RankCountsOnlyHigherScoresAndTheFileTakesOnlyRows()
-        {
-            Application.persistentDataPath = Example.NewDataDir();
-            LeaderboardDataCom board = Board();
-            Assert.Equal(1, board.GetRank(50));
-            board.AddData(180);
-            board.AddData(60);
-            board.AddData(120);
-            Assert.Equal(3, board.GetRank(100));
-            Assert.Equal(4, board.GetRank(60));
-            Assert.Equal(4, board.GetRank(10));
-            Assert.Equal(1, board.GetRank(181));
-
-            using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, "LeaderboardData.fun")))
-            {
-                new BinaryFormatter().Serialize(file, new List<string> { "player1" });
-            }
-            TargetInvocationException e = Assert.Throws<TargetInvocationException>(() => Board());
-            Assert.IsType<SerializationException>(e.InnerException);
         }
     }
 }

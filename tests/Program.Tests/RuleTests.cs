@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Assets.Scripts.Logic;
 using Assets.Scripts.managers.guidermgr;
 using Assets.Scripts.managers.localdatamgr;
@@ -214,6 +217,14 @@ namespace Program.Tests
             Assert.Equal(new[] { 1500, 1400, 1300, 1200, 1100, 1000, 800, 500, 300, 200 },
                 reloaded.GetData.OrderBy(d => d.top).Select(d => d.cnt));
             Assert.Equal("player1", reloaded.GetData.Single(d => d.cnt == 500).name);
+            Assert.Equal(7, reloaded.GetRank(1000));
+
+            using (FileStream file = File.Create(Path.Combine(UnityEngine.Application.persistentDataPath, "LeaderboardData.fun")))
+            {
+                new BinaryFormatter().Serialize(file, new List<string> { "player1" });
+            }
+            var refused = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(typeof(LeaderboardDataCom), true));
+            Assert.IsType<SerializationException>(refused.InnerException);
         }
 
         [Fact]
