@@ -39,16 +39,17 @@ namespace Assets.Scripts.panel.common
 
         private void OnOkBtnClick()
         {
-            TSingleton<SoundManager>.Instance.PlaySoundEffect("button");
-            Action action = this.okAction;
-            this.Close(true);
-            action?.Invoke();
+            this.CloseAndCall(this.okAction);
         }
 
         private void OnCancelBtnClick()
         {
+            this.CloseAndCall(this.cancelAction);
+        }
+
+        private void CloseAndCall(Action action)
+        {
             TSingleton<SoundManager>.Instance.PlaySoundEffect("button");
-            Action action = this.cancelAction;
             this.Close(true);
             action?.Invoke();
         }
