@@ -65,11 +65,13 @@ namespace Program.Tests
             Assert.Contains("ScoreText_1 \"500\"", s[1]);
             Assert.Contains("grid_10 [Red a=1]", s[1]);
             Assert.EndsWith("> frames 1\nsound eliminate_multi\n", s[1]);
-            // two colours (x2), combo 2 (x2): 2 * 2 * (100 + 100)
-            Assert.Contains("ScoreText_1 \"1300\"", s[2]);
-            Assert.Contains("ScoreText_2 \"1300\"", s[2]);
+            // two colours (x2), combo 2 (x2): 2 * 2 * (100 + 100), counted up from 500 over half a second
+            Assert.Contains("ScoreText_1 \"527\"", s[2]);
+            Assert.Contains("ScoreText_2 \"527\"", s[2]);
+            Assert.Contains("ScoreText_1 \"1300\"", s[3]);
+            Assert.Contains("ScoreText_2 \"1300\"", s[3]);
             Assert.Contains("grid_10 [normal a=1]", s[2]);
-            Assert.Contains("PraiseWordParent\n        Great\n", s[2]);
+            Assert.Contains("PraiseWordParent\n          Great\n", s[2]);
             Assert.Equal(2, Regex.Matches(s[2], "GreatNumber \"200\"").Count);
             Assert.Contains("Combo-2", s[2]);
             Assert.Contains("Effect_Fruit_Disappear", s[2]);
@@ -95,6 +97,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoWhileTheScoreCountsSetsItBackAtOnce()
+        {
+            string[] s = Play(Saved(500, Lines, combo: 1), Net + "frames 62\nclick RevertBtn\nshow Mid\nwait 1\nshow Mid\n");
+
+            Assert.Contains("ScoreText_1 \"500\"", s[1]);
+            Assert.Contains("ScoreText_2 \"500\"", s[2]);
+        }
+
+        [Fact]
         public void TipsShowWhereTheCubeFitsUntilTheNextTap()
         {
             string[] s = Play(Saved(0, ""), "click grid_40\nclick TipsBtn\nshow GridRoot\nclick grid_80\nshow GridRoot\n");
@@ -113,7 +124,7 @@ namespace Program.Tests
 
             Assert.Contains("OverBtn", s[1]);
             // 500 + 10 for each of the 81 cells
-            Assert.Matches("GameOverPanel\n    NewRecord\n(.*\n)*      ScoreText_1 \"1310\"\n    EvaluationText \"啊, 就这...\"", s[2]);
+            Assert.Matches("GameOverPanel\n      NewRecord\n(.*\n)*        ScoreText_1 \"1310\"\n      EvaluationText \"啊, 就这...\"", s[2]);
             Assert.DoesNotContain("jiesuan", s[2]);
             Assert.DoesNotContain("MainPanel", s[2]);
             Assert.True(File.Exists(Path.Combine(dir, "LeaderboardData.fun")));

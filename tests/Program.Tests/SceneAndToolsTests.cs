@@ -27,9 +27,9 @@ namespace Program.Tests
         }
 
         [Theory]
-        [InlineData("", "Canvas match=1\n  Background\n  SafeArea anchors=(0,0)-(1,1)\n")]
-        [InlineData("--width 1080 --height 1920", "Canvas match=1\n  Background scale=1\n  SafeArea anchors=(0,0)-(1,1)\n")]
-        [InlineData("--width 1125 --height 2436 --safe 0,102,1125,2202", "Canvas match=0\n  Background scale=1.217\n  SafeArea anchors=(0,0.042)-(1,0.946)\n")]
+        [InlineData("", "Canvas match=1\n  Background\n  SafeArea anchors=(0,0)-(1,1)\n    MainPanel\n")]
+        [InlineData("--width 1080 --height 1920", "Canvas match=1\n  Background scale=1\n  SafeArea anchors=(0,0)-(1,1)\n    MainPanel\n")]
+        [InlineData("--width 1125 --height 2436 --safe 0,102,1125,2202", "Canvas match=0\n  Background scale=1.217\n  SafeArea anchors=(0,0.042)-(1,0.946)\n    MainPanel\n")]
         public void CanvasBackgroundAndSafeAreaFitTheScreen(string screen, string expected)
         {
             string output = Example.Run(Example.NewDataDir(), "click Loading\nframes 1\nshow Canvas\n", screen);

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Assets.Scripts.managers.uimgr
 {
     /// <summary>
-    /// Panels are the prefabs UIPrefabs/panel/&lt;name&gt;, put under the object named Canvas.
+    /// Panels are the prefabs UIPrefabs/panel/&lt;name&gt;, put under the object named SafeArea (the one with MatchSaveArea), else under Canvas.
     /// </summary>
     public class UIManager : TSingleton<UIManager>, IManager, IDestroy
     {
@@ -80,7 +80,7 @@ namespace Assets.Scripts.managers.uimgr
                 }
                 prefabDict[name] = prefab;
             }
-            GameObject canvas = GameObject.Find("Canvas");
+            GameObject canvas = GameObject.Find("SafeArea") ?? GameObject.Find("Canvas");
             GameObject obj = canvas != null ? Object.Instantiate(prefab, canvas.transform) : Object.Instantiate(prefab);
             obj.name = name;
             BaseUI ui = obj.GetComponent<BaseUI>();
