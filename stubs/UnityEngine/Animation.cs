@@ -1,10 +1,8 @@
-// Stand-in for Unity's Animator: there are no animation clips; Play only remembers the state.
+// Stand-in for Unity's Animator: there are no animation clips and Play does nothing.
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public string state { get; private set; }
-
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get { return null; }
@@ -12,12 +10,10 @@ namespace UnityEngine
 
         public void Play(string stateName)
         {
-            state = stateName;
         }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            state = stateName;
         }
     }
 

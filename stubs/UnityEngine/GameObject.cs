@@ -84,16 +84,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 
-        public T GetComponentInChildren<T>()
-        {
-            List<T> found = new List<T>();
-            if (activeInHierarchy)
-            {
-                StandIn.Walk(this, true, go => found.AddRange(go.GetComponents<T>()));
-            }
-            return found.Count > 0 ? found[0] : default(T);
-        }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject root in StandIn.roots.ToArray())

@@ -9,19 +9,7 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        private static string m_Root;
-
-        public static string Root
-        {
-            get { return m_Root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set
-            {
-                m_Root = value;
-                cache.Clear();
-            }
-        }
-
-        public static Object Load(string path) => Load(path, typeof(Object));
+        public static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
@@ -93,9 +81,7 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public class AudioClip : Object

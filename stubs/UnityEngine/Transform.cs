@@ -12,11 +12,7 @@ namespace UnityEngine
         [NonSerialized]
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent => m_Parent;
 
         public int childCount => children.Count;
 

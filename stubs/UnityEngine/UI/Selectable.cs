@@ -7,16 +7,12 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        public bool selected { get; private set; }
-
         public virtual void OnSelect(BaseEventData eventData)
         {
-            selected = true;
         }
 
         public virtual void OnDeselect(BaseEventData eventData)
         {
-            selected = false;
         }
     }
 
