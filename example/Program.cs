@@ -80,6 +80,7 @@ public static class Program
     {
         new GameObject("GameRoot").AddComponent<GameRoot>();
         GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
+        canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         canvas.AddComponent<CanvasScaler>();
         canvas.AddComponent<MatchScreen>();
         GameObject background = new GameObject("Background", typeof(RectTransform));
@@ -203,6 +204,7 @@ public static class Program
             + (image != null ? " [" + (image.sprite != null ? image.sprite.name : "none") + " a=" + R(image.color.a, 2) + (image.color.r < 1 ? " grey" : "") + "]" : "")
             + (scaler != null ? " match=" + R(scaler.matchWidthOrHeight, 3) : "")
             + (t.localScale.x != 1 ? " scale=" + R(t.localScale.x, 3) : "")
+            + (t.parent != null && (t.localPosition.x != 0 || t.localPosition.y != 0) ? " pos=(" + R(t.localPosition.x, 3) + "," + R(t.localPosition.y, 3) + ")" : "")
             + (anchored ? " anchors=(" + R(rt.anchorMin.x, 3) + "," + R(rt.anchorMin.y, 3) + ")-(" + R(rt.anchorMax.x, 3) + "," + R(rt.anchorMax.y, 3) + ")" : "");
     }
 

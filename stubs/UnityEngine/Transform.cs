@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world position, scale) and
-// RectTransform (anchors, size and pivot are only stored).
+// RectTransform (anchors, size and pivot are only stored; the anchored position is the local one).
 using System;
 using System.Collections.Generic;
 
@@ -94,6 +94,12 @@ namespace UnityEngine
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get; set; }
+
+        public Vector2 anchoredPosition
+        {
+            get { return localPosition; }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
 
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
     }

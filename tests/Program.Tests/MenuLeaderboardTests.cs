@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
+using Assets.Scripts.SavaData;
 using Xunit;
 
 namespace Program.Tests
@@ -63,6 +66,20 @@ namespace Program.Tests
                 + " Player_Entry D [none a=1] top_text \"4\" PlayName_Text \"player4\" cnt_text \"60\" RenamedBtn [none a=1]", shows[0]);
             Assert.DoesNotContain("LeaderboardPanel", shows[1]);
             Assert.Contains("MenuPanel", shows[1]);
+        }
+
+        [Fact]
+        public void TenEntriesMakeTheListTallerAndMoveItDownByHalfTheGrowth()
+        {
+            string dir = NewPlayer();
+            using (FileStream file = File.Create(Path.Combine(dir, "LeaderboardData.fun")))
+            {
+                new BinaryFormatter().Serialize(file, Enumerable.Range(1, 10).Select(i => new PlayerEntryData("player" + i, true, i, 1100 - 100 * i)).ToList());
+            }
+            string[] shows = Shows(Example.Run(dir, "click Loading\nwait 1\nclick MenuBtn\nclick LeaderboardBtn\nshow EntryPanel\n"));
+
+            // 10 rows of 105 grow the list from 911.685 to 1050
+            Assert.StartsWith("EntryPanel pos=(0,-69.157) Player_Entry", shows[0]);
         }
 
         [Fact]

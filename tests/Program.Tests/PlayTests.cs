@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Logic;
 using Assets.Scripts.managers.localdatamgr;
@@ -16,6 +17,8 @@ namespace Program.Tests
         const string Net = "click grid_20\nclick grid_29\nclick grid_38\nclick grid_47\nclick grid_19\nclick grid_21\n";
         // Red column 10-19-28 and yellow row 29-30-31 once the net is placed.
         const string Lines = "10R 28R 30Y 31Y";
+        // The same net four cells to the right, away from the Lines.
+        const string NetBeside = "click grid_24\nclick grid_33\nclick grid_42\nclick grid_51\nclick grid_23\nclick grid_25\n";
 
         static string Saved(int score, string cells, int combo = 0)
         {
@@ -83,7 +86,7 @@ namespace Program.Tests
         [Fact]
         public void UndoThroughTheAdRestoresTheRoundBeforeOnceARound()
         {
-            string[] s = Play(Saved(500, Lines, combo: 1), Net + "wait 2\nclick grid_24\nclick grid_33\nclick grid_42\nclick grid_51\nclick grid_23\nclick grid_25\nwait 2\n"
+            string[] s = Play(Saved(500, Lines, combo: 1), Net + "wait 2\n" + NetBeside + "wait 2\n"
                 + "click RevertBtn\nshow MainPanel\nclick RevertBtn\nshow MainPanel\n");
 
             Assert.Contains("grid_24 [normal a=1]", s[1]);
@@ -94,6 +97,17 @@ namespace Program.Tests
             Assert.Contains("RevertBtnAdv [none a=1 grey]", s[1]);
             Assert.Contains("grid_20 [Blue a=1]", s[2]);
             Assert.Contains("CurStepText \"·2·\"", s[2]);
+        }
+
+        [Fact]
+        public void UndoKeepsTheRoundAndComboOfTheMoveItTakesBackAndTheTipEndsTheGameOnce()
+        {
+            string[] atTip = Play(Saved(500, Full()), Net + "wait 2\nclick RevertBtn\nshow MainPanel\n" + GameOver);
+            string[] combo = Play(Saved(500, Lines, combo: 1), NetBeside + "wait 2\nclick RevertBtn\n" + Net + "wait 2\nshow Mid\n");
+
+            Assert.Contains("CurStepText \"·1·\"", atTip[1]);
+            Assert.Contains("ScoreText_1 \"1310\"", atTip[3]);
+            Assert.Contains("ScoreText_1 \"1300\"", combo[1]);
         }
 
         [Fact]
@@ -156,13 +170,19 @@ namespace Program.Tests
         {
             string dir = Saved(500, Lines, combo: 1);
             Play(dir, Net + "wait 2\n");
-            string[] kept = Example.Run(dir, "click Loading\nwait 1\nshow HintBox\nclick okBtn\nshow MainPanel\n").Split("> show");
+            string[] kept = Example.Run(dir, "click Loading\nwait 1\nshow HintBox\nclick okBtn\nshow MainPanel\n" + NetBeside + "wait 2\n").Split("> show");
+            BravoMomentReplayData best;
+            using (FileStream file = File.OpenRead(Path.Combine(dir, "LocalData.cfg")))
+            {
+                best = (BravoMomentReplayData)((Dictionary<string, object>)new BinaryFormatter().Deserialize(file))["BravoMomentReplayData"];
+            }
             string[] anew = Example.Run(dir, "click Loading\nwait 1\nclick cancelBtn\nshow MainPanel\n").Split("> show");
 
             Assert.Contains("messageText \"继续上一局?\"", kept[1]);
             Assert.Contains("grid_20 [Blue a=1]", kept[2]);
             Assert.Contains("ScoreText_1 \"1300\"", kept[2]);
             Assert.Contains("CurStepText \"·2·\"", kept[2]);
+            Assert.Equal((800, 1), (best.maxScoreInOneOp, best.bravoRoundNum));
             Assert.Equal(81, Regex.Matches(anew[1], @"grid_\d+ \[normal a=1\]").Count);
             Assert.Contains("ScoreText_1 \"0\"", anew[1]);
             Assert.Contains("CurStepText \"·1·\"", anew[1]);

@@ -25,7 +25,7 @@ namespace Program.Tests
 
             Assert.Contains("GuidePanel\n  FirstStep\n    step_1\n", o);
             Assert.Contains("GuidePanel\n  FirstStep\n    step_2\n", o);
-            Assert.Contains("> click grid_29\n> click MenuBtn\n> show GuidePanel\nGuidePanel\n  NewSecondStep\n    arrow\n    tip_1\n", o);
+            Assert.Contains("> click grid_29\n> click MenuBtn\n> show GuidePanel\nGuidePanel\n  NewSecondStep\n    arrow pos=(6.5,-4.3)\n    tip_1\n", o);
             Assert.Contains("GuidePanel\n  NewThirdStep\n    BackGround\n    step_2\n", o);
             Assert.Contains("GuidePanel\n  NewFifthStep\n    BackGround\n    step_2\n", o);
             Assert.Contains("GuidePanel\n  NewSixthStep\n    step_2\n", o);

@@ -43,14 +43,10 @@ namespace Assets.Scripts.Logic
                 int curIndex = grid.GetGridIndex();
                 int curX = grid.GetX();
                 int curY = grid.GetY();
-                if (curX < minX)
+                if (curY < minY || (curY == minY && curX < minX))
                 {
                     res = curIndex;
                     minX = curX;
-                }
-                if (curY < minY)
-                {
-                    res = curIndex;
                     minY = curY;
                 }
             }

@@ -61,6 +61,7 @@ namespace Assets.Scripts.Logic
         //拷贝构造
         public Cube(Cube _cube)
         {
+            cubeType = _cube.cubeType;
             colorMap = new Dictionary<CubeFaceIndex, Tuple<Color, CubeFaceIndex>>();
 
             for (int i = 0; i < 6; ++i)

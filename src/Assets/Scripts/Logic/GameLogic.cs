@@ -36,6 +36,9 @@ namespace Assets.Scripts.Logic
         private int revertTimesRemain;
         // 连击数
         private int combo;
+        // 悔棋时恢复的连击数与局数
+        private int recordCombo;
+        private int recordRoundNum;
 
         // 回放模块
         private bool isReplay;
@@ -240,6 +243,8 @@ namespace Assets.Scripts.Logic
                     reverter?.OnRecordAllGrid(ref chessBoard);
                     // 分数保存到下面的棋盘之前，需要在cubeExpander.DrawColor前做
                     reverter.OnRecordScore(totalScore);
+                    recordCombo = combo;
+                    recordRoundNum = RoundNum;
                     
                     cubeExpander.DrawColor();
                     List<SelectGrid> selectGridList = cubeExpander.GetSelectGridList();
@@ -472,7 +477,7 @@ namespace Assets.Scripts.Logic
 
         private void DoRevert()
         {
-            combo = Math.Max(0, combo - 1);
+            combo = recordCombo;
             revertTimesRemain = Math.Max(0, revertTimesRemain - 1);
             cubeExpander.Clear();
             cubeExpanderForCheckGameOver.Clear();
@@ -482,7 +487,7 @@ namespace Assets.Scripts.Logic
             
             EventManager.Instance.SendEvent(EventType.UI_OnScoreChange, totalScore, false);
             
-            RoundNum -= 1;
+            RoundNum = recordRoundNum;
             EventManager.Instance.SendEvent(EventType.UI_OnRoundNumChange, RoundNum);
             EventManager.Instance.SendEvent(EventType.UI_ChangeRevertBtnEnable, false);
             EventManager.Instance.SendEvent(EventType.UI_OnFirstSelectGridChange, -1);

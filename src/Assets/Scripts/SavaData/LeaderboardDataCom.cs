@@ -50,7 +50,7 @@ namespace Assets.Scripts.SavaData
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new LeaderboardDataBinder();
 
-                FileStream file = new FileStream(dataPath, FileMode.Open);
+                using FileStream file = new FileStream(dataPath, FileMode.Open);
                 Debug.Log(file);
 
                 data = bf.Deserialize(file) as List<PlayerEntryData>;
@@ -129,7 +129,7 @@ namespace Assets.Scripts.SavaData
         {
             BinaryFormatter bf = new BinaryFormatter();
 
-            FileStream file = new FileStream(Application.persistentDataPath + "/LeaderboardData.fun", FileMode.Create);
+            using FileStream file = new FileStream(Application.persistentDataPath + "/LeaderboardData.fun", FileMode.Create);
             Debug.Log(file);
 
             bf.Serialize(file, data);

@@ -107,6 +107,7 @@ namespace Assets.Scripts.managers.gamemgr
             EventManager.Instance.UnRegisterEventHandler<Action>(EventType.Logic_OnGameOver, OnGameOver);
             EventManager.Instance.UnRegisterEventHandler<Action<bool>>(EventType.Logic_NewGame, OnNewGame);
             EventManager.Instance.UnRegisterEventHandler<Action>(EventType.Logic_RequestGameStart, OnRequestGameStart);
+            EventManager.Instance.UnRegisterEventHandler<Action<int>>(EventType.Logic_OnClickGrid, OnClickGrid);
             EventManager.Instance.UnRegisterEventHandler<Action>(EventType.Logic_RequestRevert, OnRequestRevert);
             EventManager.Instance.UnRegisterEventHandler<Action>(EventType.Logic_RequestRecoverLastGame, OnRequestRecoverLastGame);
             EventManager.Instance.UnRegisterEventHandler<Action>(EventType.Logic_RequestSaveGameData, OnRequestSaveGameData);

@@ -72,6 +72,8 @@ namespace Assets.Scripts.managers.localdatamgr
             base.CopyFrom(data);
             preMaxScoreInOneOp = data.preMaxScoreInOneOp;
             maxScoreInOneOp = data.maxScoreInOneOp;
+            preRoundNum = data.preRoundNum;
+            bravoRoundNum = data.bravoRoundNum;
             preReplayStartData.UpdateData(data.preReplayStartData);
             preOpList.Clear();
             foreach (var item in data.preOpList)

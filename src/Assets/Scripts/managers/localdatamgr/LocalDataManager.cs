@@ -37,7 +37,7 @@ namespace Assets.Scripts.managers.localdatamgr
                 if (File.Exists(dataPath))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
-                    FileStream file = File.Open(dataPath, FileMode.Open);
+                    using FileStream file = File.Open(dataPath, FileMode.Open);
                     localDataMap = bf.Deserialize(file) as Dictionary<string, object>;
                     file.Close();
                 }
@@ -63,7 +63,7 @@ namespace Assets.Scripts.managers.localdatamgr
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Create(dataPath);
+                using FileStream file = File.Create(dataPath);
                 bf.Serialize(file, localDataMap);
                 file.Close();
             }

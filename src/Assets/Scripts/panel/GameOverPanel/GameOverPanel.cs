@@ -177,7 +177,11 @@ namespace Assets.Scripts.panel.GameOverPanel
             TSingleton<SoundManager>.Instance.PlaySoundEffect("button");
             CommonMethod.ShowHintBox2("观看广告送Bravo", "是否要观看一段广告?", "确认", "取消", delegate
             {
-                TSingleton<AdManager>.Instance.ShowExpressRewardAd(new RewardParams(SlotId.ExpressRewardAd1.AndroidSlotIdVert, "开局悔棋次数", 2), new System.Action(this.NewGameWithBravo), null);
+                TSingleton<AdManager>.Instance.ShowExpressRewardAd(new RewardParams(SlotId.ExpressRewardAd1.AndroidSlotIdVert, "开局悔棋次数", 2), new System.Action(this.NewGameWithBravo), delegate
+                {
+                    this.hasClick = false;
+                    this.playStarsAni = true;
+                });
             }, delegate
             {
                 this.hasClick = false;

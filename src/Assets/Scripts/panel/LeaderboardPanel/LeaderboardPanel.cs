@@ -60,7 +60,7 @@ namespace Assets.Scripts.panel.LeaderboardPanel
             if (num2 >= 911.6854f)
             {
                 gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(624.6252f, num2);
-                gameObject.GetComponent<RectTransform>().position = new Vector2(0f, -((num2 - 911.6854f) / 2f));
+                gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -((num2 - 911.6854f) / 2f));
             }
         }
     }

@@ -879,6 +879,7 @@ namespace Assets.Scripts.panel.MainPanel
 
             DelayExecByMs(200f, delegate (object[] pram)
             {
+                CommonMethod.FindGameObjByName(gameObject, "OverBtn").GetComponent<Button>().onClick.RemoveAllListeners();
                 CommonMethod.FindGameObjByName(gameObject, "OverBtn").GetComponent<Button>().onClick.AddListener(OnOverBtnClick);
             });
             
