@@ -86,7 +86,7 @@ public class PlayerEntryUI : MonoBehaviour
         // The rename button hides after one rename.
         RenamedBtn.gameObject.SetActive(false);
         // Saves the new name under this row's index inx.
-        TSingleton<LeaderboardDataCom>.Instance.UpDataName(inx, reName);
+        TSingleton<LeaderboardDataCom>.Instance.UpdateName(inx, reName);
     }
 
     public void ReNameEndEdit(string reName) {

@@ -10,7 +10,7 @@ namespace FrameWork
 		void Start ()
 		{
 			// CanvasScaler matches the width at 0 and the height at 1.
-			GetComponent<UnityEngine.UI.CanvasScaler> ().matchWidthOrHeight = Utils.GetMatchSceenAdjustor ();
+			GetComponent<UnityEngine.UI.CanvasScaler> ().matchWidthOrHeight = Utils.GetMatchScreenAdjustor ();
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace FrameWork {
 		/// <summary>
 		/// The value is computed once and cached. -1 means "not yet computed".
 		/// </summary>
-		public static float GetMatchSceenAdjustor()
+		public static float GetMatchScreenAdjustor()
 		{
 			if( adjustor < -0.5f )
 			{
@@ -102,12 +102,12 @@ namespace FrameWork {
 		}
 
 		/// <summary>
-		/// Unix time in seconds, or in milliseconds when isSecend is false.
+		/// Unix time in seconds, or in milliseconds when isSecond is false.
 		/// </summary>
-		public static long GetTimeStamp( bool isSecend = true ) {
+		public static long GetTimeStamp( bool isSecond = true ) {
 			TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
 			long ms;
-			if (isSecend) {
+			if (isSecond) {
 				// Convert rounds to the nearest whole value instead of truncating, so 1.6 s
 				// becomes 2.
 				ms = Convert.ToInt64(ts.TotalSeconds);

@@ -10,7 +10,7 @@ namespace Assets.Scripts.Logic
             ran = new System.Random();
         }
 
-        public Cube GeneraterCube() {
+        public Cube GenerateCube() {
             return new Cube((CubeType)ran.Next(0, 6));
         }
     }

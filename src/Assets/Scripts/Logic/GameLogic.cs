@@ -72,7 +72,7 @@ namespace Assets.Scripts.Logic
             cubeGenerator = new CubeGenerator();
             reverter = new ChessboardReverter();
             cubeExpanderForCheckGameOver = new CubeExpander(chessBoard);
-            cubeExpanderForCheckGameOver.SetCurCube(cubeGenerator.GeneraterCube());
+            cubeExpanderForCheckGameOver.SetCurCube(cubeGenerator.GenerateCube());
             saveData = new GameSaveData();
             replayData = new ReplayData();
             bravoMomentReplayData = new BravoMomentReplayData();
@@ -81,7 +81,7 @@ namespace Assets.Scripts.Logic
         /// <summary>
         /// 游戏开始时，第一局的特殊处理
         /// </summary>
-        public void FirstRound(bool startBarvo=false)
+        public void FirstRound(bool startBravo=false)
         {
             RoundNum = 1;
             EventManager.Instance.SendEvent(EventType.UI_OnRoundNumChange, RoundNum);
@@ -89,12 +89,12 @@ namespace Assets.Scripts.Logic
             EventManager.Instance.SendEvent(EventType.UI_OnRevertTimesRemainChange, revertTimesRemain);
             
             cubeExpander.Clear();
-            if (startBarvo == false)
+            if (startBravo == false)
             {
-                Cube nextCube = cubeGenerator.GeneraterCube();
+                Cube nextCube = cubeGenerator.GenerateCube();
                 cubeExpander.SetNextCube(nextCube);
 
-                Cube curCube = cubeGenerator.GeneraterCube();
+                Cube curCube = cubeGenerator.GenerateCube();
                 cubeExpander.SetCurCube(curCube);
 
                 // 获得一个cube后，就要保存棋盘状态
@@ -136,7 +136,7 @@ namespace Assets.Scripts.Logic
             }
             else
             {
-                cube = cubeGenerator.GeneraterCube();
+                cube = cubeGenerator.GenerateCube();
             }
             cubeExpander.SetNextCube(cube);
             
@@ -543,9 +543,9 @@ namespace Assets.Scripts.Logic
             return totalScore;
         }
 
-        public void OnNewGame(bool startBarvo)
+        public void OnNewGame(bool startBravo)
         {
-            revertTimesRemain = startBarvo ? 2 : 0;
+            revertTimesRemain = startBravo ? 2 : 0;
             combo = 0;
             isGameOver = false;
             totalScore = 0;

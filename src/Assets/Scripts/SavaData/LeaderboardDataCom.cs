@@ -71,7 +71,7 @@ namespace Assets.Scripts.SavaData
                 PlayerEntryData TData = new PlayerEntryData("player", true, rank, cnt);
                 data.Add(TData);
                 TData.name = "player" + data.Count;
-                UpDataRank();
+                UpdateRank();
                 SaveData();
                 return rank;
             }
@@ -110,7 +110,7 @@ namespace Assets.Scripts.SavaData
             return return_cnt;
         }
 
-        protected void UpDataRank()
+        protected void UpdateRank()
         {
             List<(int index, int cnt)> tempRank = new List<(int index, int cnt)>();
             for (int i = 0; i < data.Count; i++)
@@ -135,7 +135,7 @@ namespace Assets.Scripts.SavaData
             bf.Serialize(file, data);
             file.Close();
         }
-        public void UpDataName(int inx, string ReName)
+        public void UpdateName(int inx, string ReName)
         {
             data[inx].ReNameChance = false;
             data[inx].name = ReName;

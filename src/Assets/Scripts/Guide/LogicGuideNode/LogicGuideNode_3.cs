@@ -31,7 +31,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             gridIndexList.Add(39);
             gridIndexList.Add(40);
             gridIndexList.Add(41);
-            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
 
             GameObject guidePanelObj = TSingleton<UIManager>.Instance.GetOpenUI("GuidePanel");
             guidePanel = guidePanelObj.GetComponent<BaseUI>() as GuidePanel;
@@ -45,7 +45,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
         /// </summary>
         protected override void BeforeEnd()
         {
-            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
             guidePanel.Close(true);
             guidePanel = null;
 
@@ -61,7 +61,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             return gridIndexList[step];
         }
         
-        private void OnReceieGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
+        private void OnReceiveGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
         {
             // Only Select taps on the expected cell count. Any other tap or op leaves step
             // unchanged.

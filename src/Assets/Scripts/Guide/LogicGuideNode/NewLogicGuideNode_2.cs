@@ -31,7 +31,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             gridIndexList.Add(47);
             gridIndexList.Add(19);
             gridIndexList.Add(21);
-            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
 
             GameObject guidePanelObj = TSingleton<UIManager>.Instance.GetOpenUI("GuidePanel");
             guidePanel = guidePanelObj.GetComponent<BaseUI>() as GuidePanel;
@@ -45,7 +45,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
         /// </summary>
         protected override void BeforeEnd()
         {
-            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
             guidePanel.EndNewSecondStep();
             guidePanel = null;
         }
@@ -59,7 +59,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             return gridIndexList[step];
         }
         
-        private void OnReceieGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
+        private void OnReceiveGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
         {
             if (op == GridOp.Select)
             {

@@ -36,7 +36,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             gridIndexList.Add(32);
             gridIndexList.Add(23);
             gridIndexList.Add(14);
-            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
 
             GameObject guidePanelObj = TSingleton<UIManager>.Instance.GetOpenUI("GuidePanel");
             guidePanel = guidePanelObj.GetComponent<BaseUI>() as GuidePanel;
@@ -47,7 +47,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
 
         protected override void BeforeEnd()
         {
-            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceieGridOp);
+            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action<int, GridOp, Assets.Scripts.Logic.Color>>(Core.Events.EventType.UI_SendGridOp, OnReceiveGridOp);
             guidePanel.EndNewFourthStepRoot();
             guidePanel = null;
         }
@@ -60,7 +60,7 @@ namespace Assets.Scripts.Guide.LogicGuideNode
             return gridIndexList[step];
         }
         
-        private void OnReceieGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
+        private void OnReceiveGridOp(int gridIndex, GridOp op, Assets.Scripts.Logic.Color color)
         {
             if (op == GridOp.Select)
             {

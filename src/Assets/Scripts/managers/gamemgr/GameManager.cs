@@ -16,11 +16,11 @@ namespace Assets.Scripts.managers.gamemgr
     public class GameManager : TSingleton<GameManager>, IManager, IInit, IUpdate, IDestroy, IOnAllManagerInit, IBeforeAllManagerDestroy
     {
         private GameLogic gameLogic;
-        private int historyHightScore;
+        private int historyHighScore;
 
         private GameManager()
         {
-            historyHightScore = 0;
+            historyHighScore = 0;
         }
         #region 生命周期相关
 
@@ -97,7 +97,7 @@ namespace Assets.Scripts.managers.gamemgr
 
             gameLogic = new GameLogic();
 
-            historyHightScore = TSingleton<LocalDataManager>.Instance.ReadLocalData<int>("HistoryHighScore", 0);
+            historyHighScore = TSingleton<LocalDataManager>.Instance.ReadLocalData<int>("HistoryHighScore", 0);
 
             TSingleton<UIManager>.Instance.OpenUI("MainPanel");
         }
@@ -124,7 +124,7 @@ namespace Assets.Scripts.managers.gamemgr
 
         public int GetHistoryHighScore()
         {
-            return historyHightScore;
+            return historyHighScore;
         }
 
         #region 事件回调
@@ -140,8 +140,8 @@ namespace Assets.Scripts.managers.gamemgr
                 EventManager.Instance.SendEvent<int>(EventType.UI_OnHistoryHighScoreChange, curScore);
                 if (rank == 1)
                 {
-                    historyHightScore = curScore;
-                    TSingleton<LocalDataManager>.Instance.WriteLocalData("HistoryHighScore", historyHightScore);
+                    historyHighScore = curScore;
+                    TSingleton<LocalDataManager>.Instance.WriteLocalData("HistoryHighScore", historyHighScore);
                 }
             }
 
@@ -150,14 +150,14 @@ namespace Assets.Scripts.managers.gamemgr
             TSingleton<UIManager>.Instance.CloseUIPanel("MenuPanel");
         }
 
-        private void OnNewGame(bool startBarvo = false)
+        private void OnNewGame(bool startBravo = false)
         {
             EventManager.Instance.SendEvent(EventType.UI_ResetUI);
 
-            gameLogic.OnNewGame(startBarvo);
-            gameLogic.FirstRound(startBarvo);
+            gameLogic.OnNewGame(startBravo);
+            gameLogic.FirstRound(startBravo);
 
-            if(startBarvo)
+            if(startBravo)
             {
                 gameLogic.lookOverAd();
             }

@@ -23,7 +23,7 @@ namespace Assets.Scripts.panel.GameOverPanel
         private GameObject newRecordRoot;
         private GameObject starsRoot;
         private GameObject evaluationTextObj;
-        private const bool STARTBARVO = true;
+        private const bool STARTBRAVO = true;
         private GameObject jiesuanRoot;
 
         public override void OnUICreate()

@@ -59,15 +59,15 @@ namespace Assets.Scripts.panel.GuidePanel
         private void InitUI()
         {
             CommonMethod.FindGameObjByName(this.secondStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));            
-            firstStepRootNextBtnInti();
+            firstStepRootNextBtnInit();
             CommonMethod.FindGameObjByName(this.NewThirdStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
             CommonMethod.FindGameObjByName(this.NewFifthStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
-            NewSixthStepRootNextBtnInti();
+            NewSixthStepRootNextBtnInit();
 
         }
 
         #region 第六步的几个next按钮的初始化
-        private void NewSixthStepRootNextBtnInti()
+        private void NewSixthStepRootNextBtnInit()
         {
             GameObject step2 = CommonMethod.FindGameObjByName(NewSixthStepRoot, "step_2");
             CommonMethod.FindGameObjByName(step2, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
@@ -82,7 +82,7 @@ namespace Assets.Scripts.panel.GuidePanel
         #endregion
 
         #region 第一步的几个next按钮的初始化
-        private void firstStepRootNextBtnInti()
+        private void firstStepRootNextBtnInit()
         {
             GameObject step1 = CommonMethod.FindGameObjByName(this.firstStepRoot, "step_1");
             CommonMethod.FindGameObjByName(step1, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
@@ -189,7 +189,7 @@ namespace Assets.Scripts.panel.GuidePanel
         {
             NewSixthStepRoot.SetActive(true);
         }
-        public void EnNewSixthStepRoot()
+        public void EndNewSixthStepRoot()
         {
             NewSixthStepRoot.SetActive(false);
         }

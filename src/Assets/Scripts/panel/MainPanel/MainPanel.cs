@@ -67,7 +67,7 @@ namespace Assets.Scripts.panel.MainPanel
         protected virtual void RegEvents()
         {
             TSingleton<EventManager>.Instance.RegisterEventHandler<Action<int, GridOp, Color>>
-                                    (EventType.UI_SendGridOp, OnReceieGridOp);
+                                    (EventType.UI_SendGridOp, OnReceiveGridOp);
             TSingleton<EventManager>.Instance.RegisterEventHandler<Action<int, bool>>
                                     (EventType.UI_OnScoreChange, OnScoreChange);
             TSingleton<EventManager>.Instance.RegisterEventHandler<Action<int, Color>>
@@ -113,7 +113,7 @@ namespace Assets.Scripts.panel.MainPanel
         protected virtual void UnregEvents()
         {
             TSingleton<EventManager>.Instance.UnRegisterEventHandler<Action<int, GridOp, Color>>
-                                    (EventType.UI_SendGridOp, OnReceieGridOp);
+                                    (EventType.UI_SendGridOp, OnReceiveGridOp);
             TSingleton<EventManager>.Instance.UnRegisterEventHandler<Action<int, bool>>
                                     (EventType.UI_OnScoreChange, OnScoreChange);
             TSingleton<EventManager>.Instance.UnRegisterEventHandler<Action<int, Color>>
@@ -278,7 +278,7 @@ namespace Assets.Scripts.panel.MainPanel
 
         protected void OnButtonClick(GameObject obj)
         {
-            HideTipsGid();
+            HideTipsGrid();
             var names = obj.name.Split('_');
             int index = -1;
             if (int.TryParse(names[1], out index))
@@ -314,7 +314,7 @@ namespace Assets.Scripts.panel.MainPanel
             return CommonMethod.FindGameObjByName(this.gridRootObj, this.stringBuilder.ToString());
         }
 
-        protected void OnReceieGridOp(int gridIndex, GridOp op, Color color)
+        protected void OnReceiveGridOp(int gridIndex, GridOp op, Color color)
         {
             var gridObj = this.GetGridObj(gridIndex);
             switch (op)
@@ -444,9 +444,9 @@ namespace Assets.Scripts.panel.MainPanel
             Vector2 cubeSize = flyObj.GetComponent<RectTransform>().sizeDelta;
             // 解决 闭包问题
             List<SelectGrid> clonedSelectGridList = new List<SelectGrid>();
-            foreach (var selecctGrid in selectGridList)
+            foreach (var selectGrid in selectGridList)
             {
-                clonedSelectGridList.Add(selecctGrid);
+                clonedSelectGridList.Add(selectGrid);
             }
             Vector2 targetPos = new Vector2(pos.x + cubeSize.x * (flyTransform.pivot.x - 0.5f),
                                             pos.y + cubeSize.y * (flyTransform.pivot.y - 0.5f));
@@ -458,10 +458,10 @@ namespace Assets.Scripts.panel.MainPanel
                 effectBoxObj.GetComponent<ParticleSystem>().Play();
                 effectBoxObj.transform.localPosition = pos;
                 //特效-水果加工
-                foreach (var selecctGrid in clonedSelectGridList)
+                foreach (var selectGrid in clonedSelectGridList)
                 {
                     var fruitGrapeObj = TSingleton<PrefabManager>.Instance.GetNewGameObject("Effect_Fruit_Grape", this.gameObject.transform);
-                    fruitGrapeObj.GetComponent<EffectFruitGrape>().Play(selecctGrid, this);
+                    fruitGrapeObj.GetComponent<EffectFruitGrape>().Play(selectGrid, this);
                 }
 
                 if (TSingleton<GuiderManager>.Instance.GetIsInGuide())
@@ -797,7 +797,7 @@ namespace Assets.Scripts.panel.MainPanel
         public void ShowTipsGrid(List<int> grid)
         {
             // 清除之前
-            HideTipsGid();
+            HideTipsGrid();
 
             if (TipsSprite == null)
             {
@@ -813,7 +813,7 @@ namespace Assets.Scripts.panel.MainPanel
         }
 
         // tips隐藏
-        public void HideTipsGid()
+        public void HideTipsGrid()
         {
             for (int i = 0; i < this.TipsGridObjList.Count; ++i)
             {
@@ -877,7 +877,7 @@ namespace Assets.Scripts.panel.MainPanel
             CommonMethod.FindGameObjByName(this.gameObject, "gameover_tip").SetActive(true);
             CommonMethod.FindGameObjByName(this.gameObject, "TipImage").GetComponent<Animator>().Play("gameOverShow");
 
-            DelayExecByMs(200f, delegate (object[] pram)
+            DelayExecByMs(200f, delegate (object[] param)
             {
                 CommonMethod.FindGameObjByName(gameObject, "OverBtn").GetComponent<Button>().onClick.RemoveAllListeners();
                 CommonMethod.FindGameObjByName(gameObject, "OverBtn").GetComponent<Button>().onClick.AddListener(OnOverBtnClick);
