@@ -41,20 +41,20 @@ public class PlayerEntryUI : MonoBehaviour
         switch (_setData.top)
         {
             case 1:
-                Texture2D Image = TSingleton<ResourceManager>.Instance.LoadResource("Images/1_2", typeof(Texture2D)) as Texture2D;
-                Debug.Log(Image);
+                Texture2D firstMedal = TSingleton<ResourceManager>.Instance.LoadResource("Images/1_2", typeof(Texture2D)) as Texture2D;
+                Debug.Log(firstMedal);
                 // The sprite covers the whole texture with a centred pivot.
-                D.sprite = Sprite.Create(Image, new Rect(0, 0, Image.width, Image.height), new Vector2(0.5f, 0.5f));
+                D.sprite = Sprite.Create(firstMedal, new Rect(0, 0, firstMedal.width, firstMedal.height), new Vector2(0.5f, 0.5f));
                 break;
 
             case 2:
-                Texture2D Image2 = TSingleton<ResourceManager>.Instance.LoadResource("Images/2_3", typeof(Texture2D)) as Texture2D;
-                D.sprite = Sprite.Create(Image2, new Rect(0, 0, Image2.width, Image2.height), new Vector2(0.5f, 0.5f));
+                Texture2D secondMedal = TSingleton<ResourceManager>.Instance.LoadResource("Images/2_3", typeof(Texture2D)) as Texture2D;
+                D.sprite = Sprite.Create(secondMedal, new Rect(0, 0, secondMedal.width, secondMedal.height), new Vector2(0.5f, 0.5f));
                 break;
 
             case 3:
-                Texture2D Image3 = TSingleton<ResourceManager>.Instance.LoadResource("Images/3_4", typeof(Texture2D)) as Texture2D;
-                D.sprite = Sprite.Create(Image3, new Rect(0, 0, Image3.width, Image3.height), new Vector2(0.5f, 0.5f));
+                Texture2D thirdMedal = TSingleton<ResourceManager>.Instance.LoadResource("Images/3_4", typeof(Texture2D)) as Texture2D;
+                D.sprite = Sprite.Create(thirdMedal, new Rect(0, 0, thirdMedal.width, thirdMedal.height), new Vector2(0.5f, 0.5f));
                 break;
             default:
                 top_text.text = _setData.top.ToString();

@@ -32,15 +32,15 @@ namespace Assets.Scripts.panel.GameOverPanel
             this.starsRoot = CommonMethod.FindGameObjByName(this.newRecordRoot, "StarsRoot");
             this.evaluationTextObj = CommonMethod.FindGameObjByName(base.gameObject, "EvaluationText");
             this.jiesuanRoot = CommonMethod.FindGameObjByName(base.gameObject, "jiesuan");
-            CommonMethod.FindGameObjByName(base.gameObject, "AgainBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickAgainBtn));
-            CommonMethod.FindGameObjByName(base.gameObject, "AgainBtn2").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickAgainBtn2));
+            CommonMethod.FindGameObjByName(base.gameObject, "AgainBtn").GetComponent<Button>().onClick.AddListener(this.OnClickAgainBtn);
+            CommonMethod.FindGameObjByName(base.gameObject, "AgainBtn2").GetComponent<Button>().onClick.AddListener(this.OnClickAgainBtn2);
 
-            CommonMethod.FindGameObjByName(base.gameObject, "MenuBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickMenuBtn));
-            CommonMethod.FindGameObjByName(base.gameObject, "ReplayBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickReplayBtn));
+            CommonMethod.FindGameObjByName(base.gameObject, "MenuBtn").GetComponent<Button>().onClick.AddListener(this.OnClickMenuBtn);
+            CommonMethod.FindGameObjByName(base.gameObject, "ReplayBtn").GetComponent<Button>().onClick.AddListener(this.OnClickReplayBtn);
 
             if (TSingleton<GameManager>.Instance.HaveOnRequestGameReplay(ReplayType.BravoReplay))
             {
-                CommonMethod.FindGameObjByName(base.gameObject, "BravoMomentBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickBravoMomentBtn));
+                CommonMethod.FindGameObjByName(base.gameObject, "BravoMomentBtn").GetComponent<Button>().onClick.AddListener(this.OnClickBravoMomentBtn);
             }
             else
             {
@@ -55,8 +55,8 @@ namespace Assets.Scripts.panel.GameOverPanel
             this.playStarsAni = this.hasNewRecord;
             this.score = (int)p[1];
             this.alphaStep = 0.5f;
-            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action>(Core.Events.EventType.UI_HideGameOverPanel, new System.Action(this.OnHide));
-            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action>(Core.Events.EventType.UI_RecoverGameOverPanel, new System.Action(this.OnRecover));
+            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action>(Core.Events.EventType.UI_HideGameOverPanel, this.OnHide);
+            TSingleton<EventManager>.Instance.RegisterEventHandler<System.Action>(Core.Events.EventType.UI_RecoverGameOverPanel, this.OnRecover);
             this.InitUI();
         }
 
@@ -103,9 +103,9 @@ namespace Assets.Scripts.panel.GameOverPanel
             System.Action<object[]> dealFun = delegate (object[] _)
             {
                 this.Close(true);
-                TSingleton<UIManager>.Instance.OpenUI("MainPanel", new object[0]);
+                TSingleton<UIManager>.Instance.OpenUI("MainPanel");
             };
-            TSingleton<TimerManager>.Instance.DelayExecByFrame(1, dealFun, new object[0]);
+            TSingleton<TimerManager>.Instance.DelayExecByFrame(1, dealFun);
         }
 
         private void OnClickMenuBtn()
@@ -162,8 +162,8 @@ namespace Assets.Scripts.panel.GameOverPanel
 
         public override void Close(bool autoDestroy = true)
         {
-            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action>(Core.Events.EventType.UI_HideGameOverPanel, new System.Action(this.OnHide));
-            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action>(Core.Events.EventType.UI_RecoverGameOverPanel, new System.Action(this.OnRecover));
+            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action>(Core.Events.EventType.UI_HideGameOverPanel, this.OnHide);
+            TSingleton<EventManager>.Instance.UnRegisterEventHandler<System.Action>(Core.Events.EventType.UI_RecoverGameOverPanel, this.OnRecover);
             base.Close(autoDestroy);
         }
 
@@ -177,7 +177,7 @@ namespace Assets.Scripts.panel.GameOverPanel
             TSingleton<SoundManager>.Instance.PlaySoundEffect("button");
             CommonMethod.ShowHintBox2("观看广告送Bravo", "是否要观看一段广告?", "确认", "取消", delegate
             {
-                TSingleton<AdManager>.Instance.ShowExpressRewardAd(new RewardParams(SlotId.ExpressRewardAd1.AndroidSlotIdVert, "开局悔棋次数", 2), new System.Action(this.NewGameWithBravo), delegate
+                TSingleton<AdManager>.Instance.ShowExpressRewardAd(new RewardParams(SlotId.ExpressRewardAd1.AndroidSlotIdVert, "开局悔棋次数", 2), this.NewGameWithBravo, delegate
                 {
                     this.hasClick = false;
                     this.playStarsAni = true;
@@ -195,10 +195,10 @@ namespace Assets.Scripts.panel.GameOverPanel
             System.Action<object[]> dealFun = delegate (object[] _)
             {
                 this.Close(true);
-                TSingleton<UIManager>.Instance.OpenUI("MainPanel", new object[0]);
+                TSingleton<UIManager>.Instance.OpenUI("MainPanel");
                 TSingleton<EventManager>.Instance.SendEvent<bool>(Core.Events.EventType.Logic_NewGame, true);
             };
-            TSingleton<TimerManager>.Instance.DelayExecByFrame(1, dealFun, new object[0]);
+            TSingleton<TimerManager>.Instance.DelayExecByFrame(1, dealFun);
         }
     }
 }

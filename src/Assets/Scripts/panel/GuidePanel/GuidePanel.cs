@@ -3,7 +3,6 @@ using Assets.Scripts.utility.CommonMethod;
 using Assets.Scripts.utility.Singleton;
 using Core.Events;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Assets.Scripts.managers.gamemgr;
 using Ad;
@@ -58,10 +57,10 @@ namespace Assets.Scripts.panel.GuidePanel
 
         private void InitUI()
         {
-            CommonMethod.FindGameObjByName(this.secondStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));            
+            CommonMethod.FindGameObjByName(this.secondStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);            
             firstStepRootNextBtnInit();
-            CommonMethod.FindGameObjByName(this.NewThirdStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
-            CommonMethod.FindGameObjByName(this.NewFifthStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(this.NewThirdStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
+            CommonMethod.FindGameObjByName(this.NewFifthStepRoot, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
             NewSixthStepRootNextBtnInit();
 
         }
@@ -70,13 +69,13 @@ namespace Assets.Scripts.panel.GuidePanel
         private void NewSixthStepRootNextBtnInit()
         {
             GameObject step2 = CommonMethod.FindGameObjByName(NewSixthStepRoot, "step_2");
-            CommonMethod.FindGameObjByName(step2, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(step2, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
 
             GameObject step3 = CommonMethod.FindGameObjByName(NewSixthStepRoot, "step_3");
-            CommonMethod.FindGameObjByName(step3, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(step3, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
 
             GameObject step4 = CommonMethod.FindGameObjByName(NewSixthStepRoot, "step_4");
-            CommonMethod.FindGameObjByName(step4, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(step4, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
             
         }
         #endregion
@@ -85,10 +84,10 @@ namespace Assets.Scripts.panel.GuidePanel
         private void firstStepRootNextBtnInit()
         {
             GameObject step1 = CommonMethod.FindGameObjByName(this.firstStepRoot, "step_1");
-            CommonMethod.FindGameObjByName(step1, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(step1, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
 
             GameObject step2 = CommonMethod.FindGameObjByName(this.firstStepRoot, "step_2");
-            CommonMethod.FindGameObjByName(step2, "BackGround").GetComponent<Button>().onClick.AddListener(new UnityAction(this.OnClickBackGround));
+            CommonMethod.FindGameObjByName(step2, "BackGround").GetComponent<Button>().onClick.AddListener(this.OnClickBackGround);
         }
         #endregion
 
@@ -118,14 +117,14 @@ namespace Assets.Scripts.panel.GuidePanel
 
         public void SetSecondStepSubStep(int subStep)
         {
-            string text = "step_" + subStep;
-            Transform transform = null;
+            string subStepName = "step_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.secondStepRoot.transform.childCount; i++)
             {
-                transform = this.secondStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround") && !(transform.name == "Back"))
+                child = this.secondStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround" && child.name != "Back")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }
@@ -133,8 +132,8 @@ namespace Assets.Scripts.panel.GuidePanel
         public void OnThirdStep()
         {
             this.thirdStepRoot.SetActive(true);
-            GameObject openUI = TSingleton<UIManager>.Instance.GetOpenUI("MainPanel");
-            this.mainPanel = (openUI.GetComponent<BaseUI>() as Assets.Scripts.panel.MainPanel.MainPanel);
+            GameObject mainPanelObj = TSingleton<UIManager>.Instance.GetOpenUI("MainPanel");
+            this.mainPanel = mainPanelObj.GetComponent<BaseUI>() as Assets.Scripts.panel.MainPanel.MainPanel;
         }
 
         public void EndThirdStep()
@@ -145,15 +144,15 @@ namespace Assets.Scripts.panel.GuidePanel
         public void MoveArrowToGrid(int gridIndex)
         {
             GameObject gridObj = this.mainPanel.GetGridObj(gridIndex);
-            Vector2 vector = new Vector2(3.5f, 2.3f);
-            this.arrowObj.transform.position = new Vector3(gridObj.transform.position.x + vector.x, gridObj.transform.position.y - vector.y, gridObj.transform.position.z);
+            Vector2 arrowOffset = new Vector2(3.5f, 2.3f);
+            this.arrowObj.transform.position = new Vector3(gridObj.transform.position.x + arrowOffset.x, gridObj.transform.position.y - arrowOffset.y, gridObj.transform.position.z);
         }
 
         public void OnNewSecondStep()
         {
             NewSecondStepRoot.SetActive(true);
-            GameObject openUI = TSingleton<UIManager>.Instance.GetOpenUI("MainPanel");
-            this.mainPanel = (openUI.GetComponent<BaseUI>() as Assets.Scripts.panel.MainPanel.MainPanel);
+            GameObject mainPanelObj = TSingleton<UIManager>.Instance.GetOpenUI("MainPanel");
+            this.mainPanel = mainPanelObj.GetComponent<BaseUI>() as Assets.Scripts.panel.MainPanel.MainPanel;
 
         }
         public void EndNewSecondStep()
@@ -196,55 +195,55 @@ namespace Assets.Scripts.panel.GuidePanel
 
         public void SetfirstStepRootSubStep(int subStep)
         {
-            string text = "step_" + subStep;
-            Transform transform = null;
+            string subStepName = "step_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.firstStepRoot.transform.childCount; i++)
             {
-                transform = this.firstStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround") && !(transform.name == "Back"))
+                child = this.firstStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround" && child.name != "Back")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }
 
         public void SetNewSecondStep(int subStep)
         {
-            string text = "tip_" + subStep;
-            Transform transform = null;
+            string subStepName = "tip_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.NewSecondStepRoot.transform.childCount; i++)
             {
-                transform = this.NewSecondStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround") && !(transform.name == "arrow")
-                    &&!(transform.name == "Back"))
+                child = this.NewSecondStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround" && child.name != "arrow"
+                    && child.name != "Back")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }
         public void SetNewThirdStepRootSubStep(int subStep)
         {
-            string text = "step_" + subStep;
-            Transform transform = null;
+            string subStepName = "step_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.NewThirdStepRoot.transform.childCount; i++)
             {
-                transform = this.NewThirdStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround") && !(transform.name == "Back"))
+                child = this.NewThirdStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround" && child.name != "Back")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }
         public void SetNewFifthStepRootSubStep(int subStep)
         {
-            string text = "step_" + subStep;
-            Transform transform = null;
+            string subStepName = "step_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.NewFifthStepRoot.transform.childCount; i++)
             {
-                transform = this.NewFifthStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround") && !(transform.name == "Back"))
+                child = this.NewFifthStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround" && child.name != "Back")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }
@@ -252,19 +251,19 @@ namespace Assets.Scripts.panel.GuidePanel
         public void NewMoveArrowToGrid(int gridIndex)
         {
             GameObject gridObj = this.mainPanel.GetGridObj(gridIndex);
-            Vector2 vector = new Vector2(6.5f, 4.3f);
-            this.NewArrowObj.transform.position = new Vector3(gridObj.transform.position.x + vector.x, gridObj.transform.position.y - vector.y, gridObj.transform.position.z);
+            Vector2 arrowOffset = new Vector2(6.5f, 4.3f);
+            this.NewArrowObj.transform.position = new Vector3(gridObj.transform.position.x + arrowOffset.x, gridObj.transform.position.y - arrowOffset.y, gridObj.transform.position.z);
         }
         public void SetNewSixthStepRootSubStep(int subStep)
         {
-            string text = "step_" + subStep;
-            Transform transform = null;
+            string subStepName = "step_" + subStep;
+            Transform child = null;
             for (int i = 0; i < this.NewSixthStepRoot.transform.childCount; i++)
             {
-                transform = this.NewSixthStepRoot.transform.GetChild(i);
-                if (!(transform.name == "BackGround"))
+                child = this.NewSixthStepRoot.transform.GetChild(i);
+                if (child.name != "BackGround")
                 {
-                    transform.gameObject.SetActive(transform.name == text);
+                    child.gameObject.SetActive(child.name == subStepName);
                 }
             }
         }

@@ -29,59 +29,56 @@ namespace Assets.Scripts.panel.ReNamePanel
         {
             this.InitUI();
             this.entryUI = (PlayerEntryUI)p[0];
-            Text component = CommonMethod.FindGameObjByName(base.gameObject, "cnt_text").GetComponent<Text>();
-            component.text = ((int)p[1]).ToString();
-            CommonMethod.FindGameObjByName(base.gameObject, "InputField");
-            Image image2 = CommonMethod.FindGameObjByName(base.gameObject, "d").GetComponent<Image>();
-            Text text = CommonMethod.FindGameObjByName(base.gameObject, "top_text").GetComponent<Text>();
-            int num = (int)p[2];
-            if (num != 1)
+            Text cntText = CommonMethod.FindGameObjByName(base.gameObject, "cnt_text").GetComponent<Text>();
+            cntText.text = ((int)p[1]).ToString();
+            Image medalImage = CommonMethod.FindGameObjByName(base.gameObject, "d").GetComponent<Image>();
+            Text topText = CommonMethod.FindGameObjByName(base.gameObject, "top_text").GetComponent<Text>();
+            int top = (int)p[2];
+            if (top != 1)
             {
-                if (num != 2)
+                if (top != 2)
                 {
-                    if (num != 3)
+                    if (top != 3)
                     {
-                        Text text2 = text;
-                        num = (int)p[2];
-                        text2.text = num.ToString();
-                        text.gameObject.SetActive(true);
+                        topText.text = top.ToString();
+                        topText.gameObject.SetActive(true);
                     }
                     else
                     {
-                        Texture2D texture2D = (TSingleton<ResourceManager>.Instance.LoadResource("Images/3_4", typeof(Texture2D)) as Texture2D);
-                        image2.sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
+                        Texture2D texture = TSingleton<ResourceManager>.Instance.LoadResource("Images/3_4", typeof(Texture2D)) as Texture2D;
+                        medalImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                     }
                 }
                 else
                 {
-                    Texture2D texture2D2 = (TSingleton<ResourceManager>.Instance.LoadResource("Images/2_3", typeof(Texture2D)) as Texture2D);
-                    image2.sprite = Sprite.Create(texture2D2, new Rect(0f, 0f, texture2D2.width, texture2D2.height), new Vector2(0.5f, 0.5f));
+                    Texture2D texture = TSingleton<ResourceManager>.Instance.LoadResource("Images/2_3", typeof(Texture2D)) as Texture2D;
+                    medalImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 }
             }
             else
             {
-                Texture2D texture2D3 = (TSingleton<ResourceManager>.Instance.LoadResource("Images/1_2", typeof(Texture2D)) as Texture2D);
-                Debug.Log(texture2D3);
-                image2.sprite = Sprite.Create(texture2D3, new Rect(0f, 0f, texture2D3.width, texture2D3.height), new Vector2(0.5f, 0.5f));
+                Texture2D texture = TSingleton<ResourceManager>.Instance.LoadResource("Images/1_2", typeof(Texture2D)) as Texture2D;
+                Debug.Log(texture);
+                medalImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             this.playName.text = (string)p[3];
         }
 
         protected void InitUI()
         {
-            CommonMethod.FindGameObjByName(base.gameObject, "closeBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnCloseBtnClick));
-            CommonMethod.FindGameObjByName(base.gameObject, "breakBtn").GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnBreakBtnClick));
+            CommonMethod.FindGameObjByName(base.gameObject, "closeBtn").GetComponent<Button>().onClick.AddListener(this.OnCloseBtnClick);
+            CommonMethod.FindGameObjByName(base.gameObject, "breakBtn").GetComponent<Button>().onClick.AddListener(this.OnBreakBtnClick);
             this.playName = CommonMethod.FindGameObjByName(base.gameObject, "NameText").GetComponent<Text>();
         }
 
         protected void OnCloseBtnClick()
         {
-            string text = " ";
+            string newName = " ";
             if (this.playName.text != "")
             {
-                text = this.playName.text;
+                newName = this.playName.text;
             }
-            this.entryUI.ReName(text);
+            this.entryUI.ReName(newName);
             this.Close(true);
             TSingleton<SoundManager>.Instance.PlaySoundEffect("button");
         }
