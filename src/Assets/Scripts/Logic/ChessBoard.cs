@@ -231,15 +231,15 @@ namespace Assets.Scripts.Logic
 
         public List<Tuple<int, Color>> GetGridRecordList()
         {
-            List<Tuple<int, Color>> randomPut = new List<Tuple<int, Color>>();
+            List<Tuple<int, Color>> gridRecordList = new List<Tuple<int, Color>>();
             for (int i = 0; i < gridList.Count; i++)
             {
                 if (gridList[i].GetColor() != Color.None)
                 {
-                    randomPut.Add(new Tuple<int, Color>(gridList[i].GetGridIndex(), gridList[i].GetColor()));
+                    gridRecordList.Add(new Tuple<int, Color>(gridList[i].GetGridIndex(), gridList[i].GetColor()));
                 }
             }
-            return randomPut;
+            return gridRecordList;
         }
 
         public int GetColorGridCount()
@@ -273,11 +273,11 @@ namespace Assets.Scripts.Logic
             foreach (var border in tempBorders)
             {
                 if (border.x >= 0
-                    && border.x < 9
+                    && border.x < rowNum
                     && border.y >= 0
-                    && border.y < 9)
+                    && border.y < colNum)
                 {
-                    borders.Add(9 * border.y + border.x);
+                    borders.Add(rowNum * border.y + border.x);
                 }
             }
             foreach (var border in borders)

@@ -98,8 +98,6 @@ namespace Assets.Scripts.Logic
             var resGridList = new List<Grid>();
             //save select grid in function of GetConnectGrid
             var selectGridList = new List<Grid>();
-            //queue for bfs
-            var queue = new Queue<Grid>();
             //所有在当前区域的格子执行bfs
             for (int i = 0; i < gridList.Count; ++i)
             {

@@ -53,8 +53,8 @@ namespace Assets.Scripts.Logic
             for(int i = 0; i < 6; ++i)
             {
                 CubeFaceIndex curIndex = (CubeFaceIndex)i;
-                int curColor = (i % 3);
-                colorMap[curIndex] = new Tuple<Color, CubeFaceIndex>(colorList[curColor], curIndex);
+                int colorIndex = i % 3;
+                colorMap[curIndex] = new Tuple<Color, CubeFaceIndex>(colorList[colorIndex], curIndex);
             }
         }
 

@@ -134,7 +134,7 @@ namespace Assets.Scripts.Logic
             return false;
         }
         /************************************************
-         * Name：功能2----连通域查找
+         * Name：连通域查找
          * Func: 深度优先遍历
          * par1:当前查找的格子索引
          * par2:当前选中格子列表
@@ -178,7 +178,7 @@ namespace Assets.Scripts.Logic
                 {
                     //存在则直接进行全部回退
                     res = GridOp.CancelAll;
-                    //如果当前格子是首格，则进行全部回退----scene1
+                    //如果当前格子是首格，则进行全部回退
                 }
                 else
                 {
@@ -215,7 +215,7 @@ namespace Assets.Scripts.Logic
             else
             {
                 //判断是否初次点击操作，或者在canSelectGrid能够找到当前选中的格子
-                //component---2 首次点击则将canSelectGrid判定绕过,大于0则进行判定
+                //首次点击则将canSelectGrid判定绕过,大于0则进行判定
                 if (canSelectGridList.Count <= 0 || CheckHasContainsGrid(ref canSelectGridList, gridIndex))
                 {
                     List<int> selectGridIndexList = new List<int>();
@@ -286,7 +286,7 @@ namespace Assets.Scripts.Logic
             }
         }
 
-        //获取方块根格子索引--选中格子列表第一个点-----功能1
+        //获取方块根格子索引--选中格子列表第一个点
         public int GetFirstSelectGridIndex()
         {
             if (selectGridList.Count > 0)
@@ -296,7 +296,7 @@ namespace Assets.Scripts.Logic
             return -1;
         }
 
-        //功能1辅助----突出选中格子列表第一个点-------功能1
+        //突出选中格子列表第一个点
         public List<SelectGrid> GetSelectGridList()
         {
             return selectGridList;
@@ -314,7 +314,7 @@ namespace Assets.Scripts.Logic
             return selectGridList.Count;
         }
 
-        //DFS-Automatic path-finding-------功能1
+        //DFS-Automatic path-finding
         //protect maximum depth is six.
         private bool FindPathList(int deep, int curIndex, int destIndex, List<GridDirection> pathList, ref List<int> hasSelectIndexList)
         {
@@ -444,9 +444,7 @@ namespace Assets.Scripts.Logic
         }
         //获得新选中格子的颜色
         public Color GetNewSelectGridColor() {
-            int id = selectGridList.Count-1;
-            Color color = selectGridList[id].GetColor();
-            return color;
+            return selectGridList[selectGridList.Count - 1].GetColor();
         }
 
         //在选中的格子列表中预检查方块的合法性

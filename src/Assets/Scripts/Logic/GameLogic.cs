@@ -240,7 +240,7 @@ namespace Assets.Scripts.Logic
                     // cube保持到下面的棋盘之前
                     // 这一步需要cube，必须在nextRound前做
                     reverter.OnRecordCube(cubeExpander.GetCurCube(), cubeExpander.GetNextCube());
-                    reverter?.OnRecordAllGrid(ref chessBoard);
+                    reverter.OnRecordAllGrid(ref chessBoard);
                     // 分数保存到下面的棋盘之前，需要在cubeExpander.DrawColor前做
                     reverter.OnRecordScore(totalScore);
                     recordCombo = combo;
@@ -340,8 +340,7 @@ namespace Assets.Scripts.Logic
         public void StartGuideCalculateScore(List<ColorArea> colorAreaList)
         {
             Debug.Log("进来了");
-            int scoreDiff = 0;
-            scoreDiff = CalculateScore(colorAreaList);
+            int scoreDiff = CalculateScore(colorAreaList);
             totalScore += scoreDiff;
 
             if (scoreDiff != 0)
@@ -812,8 +811,8 @@ namespace Assets.Scripts.Logic
         {
             Debug.Log("replayOpList.Count == " + replayOpList.Count);
             Debug.Log("replayCurIndex == " + replayCurIndex);
-            bool temp = ReplayCheckIsGameOver();
-            Debug.Log("tmep = " + temp.ToString());
+            bool isReplayGameOver = ReplayCheckIsGameOver();
+            Debug.Log("isReplayGameOver = " + isReplayGameOver.ToString());
             if (replayCurIndex >= replayOpList.Count - 1)
             {
                 Debug.Log("this.replayType = " + replayType);
@@ -821,18 +820,18 @@ namespace Assets.Scripts.Logic
                 {
                     case ReplayType.NormalReplay:
                         Debug.Log("ReplayType.NormalReplay");
-                        temp = true;
+                        isReplayGameOver = true;
                         break;
                     case ReplayType.BravoReplay:
                         Debug.Log("ReplayType.BravoReplay");
-                        temp = false;
+                        isReplayGameOver = false;
                         break;
                 }
 
-                return temp;
+                return isReplayGameOver;
             }
 
-            return temp;
+            return isReplayGameOver;
         }
 
         public void CloseNowCubeExpander()
@@ -867,7 +866,7 @@ namespace Assets.Scripts.Logic
 
         public void lookOverAd()
         {
-            List<Tuple<int, Color>> test = new List<Tuple<int, Color>>()
+            List<Tuple<int, Color>> presetGridList = new List<Tuple<int, Color>>()
             {
                 new Tuple<int, Color>(21, Color.Red),
                 new Tuple<int, Color>(23, Color.Red),
@@ -878,13 +877,13 @@ namespace Assets.Scripts.Logic
                 new Tuple<int, Color>(57, Color.Red),
                 new Tuple<int, Color>(59, Color.Red),
             };
-            for (int i = 0; i < test.Count; i++)
+            for (int i = 0; i < presetGridList.Count; i++)
             {
-                Grid grid = chessBoard.FindGrid(test[i].Item1);
+                Grid grid = chessBoard.FindGrid(presetGridList[i].Item1);
                 if (grid != null)
                 {
-                    grid.SetColor(test[i].Item2);
-                    EventManager.Instance.SendEvent(EventType.UI_OnGridColorChange, grid.GetGridIndex(), test[i].Item2);
+                    grid.SetColor(presetGridList[i].Item2);
+                    EventManager.Instance.SendEvent(EventType.UI_OnGridColorChange, grid.GetGridIndex(), presetGridList[i].Item2);
                 }
             }
             Cube curCube = new Cube(CubeType.Blue_Yellow_Red);
@@ -904,10 +903,10 @@ namespace Assets.Scripts.Logic
 
         public void Test()
         {
-            List<int> g = new List<int>() { 0, 1, 2, 11, 20 };
+            List<int> gridIndexList = new List<int>() { 0, 1, 2, 11, 20 };
             ColorArea colorArea = new ColorArea();
             Grid grid = null;
-            foreach (var i in g)
+            foreach (var i in gridIndexList)
             {
                 grid = chessBoard.FindGrid(i);
                 grid.SetColor(Color.Blue);
