@@ -9,16 +9,16 @@ public class BackgroundMatchScreen : MonoBehaviour
         {
         // Design aspect is 750x1334. Scale is always at least 1, e.g. 1125x2436 gives 0.5622 /
         // 0.4618, about 1.22.
-        float width1 = (750 * 1f) / 1334;
-        float width2 = (Screen.width * 1f) / Screen.height;
+        float designRatio = (750 * 1f) / 1334;
+        float screenRatio = (Screen.width * 1f) / Screen.height;
         float scale = 1;
-        if (width2 < width1)
+        if (screenRatio < designRatio)
         {
-            scale = width1 / width2;
+            scale = designRatio / screenRatio;
         }
         else
         {
-            scale = width2/width1;
+            scale = screenRatio/designRatio;
         }
         gameObject.transform.localScale = new Vector2(scale, scale);
         

@@ -59,8 +59,6 @@ public class TextSpacing : BaseMeshEffect
         List<UIVertex> stream = new List<UIVertex>();
         vh.GetUIVertexStream(stream);
 
-        int vertexCount = vh.currentIndexCount;
-
         // Assumes one quad per character, newline included. So every line but the last counts one
         // extra character for its '\n'.
         string[] lines = t.text.Split('\n');
@@ -136,8 +134,8 @@ public class TextSpacing : BaseMeshEffect
             //Center Manully
             if (t.alignment == TextAnchor.LowerCenter || t.alignment == TextAnchor.MiddleCenter || t.alignment == TextAnchor.UpperCenter)
             {
-                Vector3 _var3 = _firstOffset_2 + (_lastOffset_2 - _firstOffset_2) / 2;
-                Vector3 _var3_2 = _firstOffset + (_lastOffset - _firstOffset) / 2;
+                Vector3 originalCenter = _firstOffset_2 + (_lastOffset_2 - _firstOffset_2) / 2;
+                Vector3 spacedCenter = _firstOffset + (_lastOffset - _firstOffset) / 2;
 
                 for (int j = infos[i].StartVertexIndex; j <= infos[i].EndVertexIndex; ++j)
                 {
@@ -146,7 +144,7 @@ public class TextSpacing : BaseMeshEffect
 
                     UIVertex vert = stream[j];
 
-                    vert.position = vert.position + _var3 - _var3_2;
+                    vert.position = vert.position + originalCenter - spacedCenter;
 
                     stream[j] = vert;
 
@@ -165,9 +163,6 @@ public class TextSpacing : BaseMeshEffect
             //Right Manully
             if (t.alignment == TextAnchor.LowerRight || t.alignment == TextAnchor.MiddleRight || t.alignment == TextAnchor.UpperRight)
             {
-                Vector3 _var = _lastOffset_2;
-                Vector3 _var_2 = _lastOffset;
-
                 for (int j = infos[i].StartVertexIndex; j <= infos[i].EndVertexIndex; ++j)
                 {
                     if (j < 0 || j >= stream.Count)
@@ -175,7 +170,7 @@ public class TextSpacing : BaseMeshEffect
 
                     UIVertex vert = stream[j];
 
-                    vert.position = vert.position + _var - _var_2;
+                    vert.position = vert.position + _lastOffset_2 - _lastOffset;
 
                     stream[j] = vert;
 

@@ -21,11 +21,6 @@ namespace UnityEngine.UI
             get { return m_Vertices.Count; }
         }
 
-        public int currentIndexCount
-        {
-            get { return m_Indices.Count; }
-        }
-
         public void AddUIVertexQuad(UIVertex[] verts)
         {
             int start = m_Vertices.Count;

@@ -58,7 +58,7 @@ namespace Assets.Scripts.GM
         /// </summary>
         public static void GM4()
         {
-            BravoMomentReplayData bravoMomentReplayData = TSingleton<LocalDataManager>.Instance.ReadLocalData<BravoMomentReplayData>("BravoMomentReplayData", null);
+            TSingleton<LocalDataManager>.Instance.ReadLocalData<BravoMomentReplayData>("BravoMomentReplayData", null);
 
         }
         public static void GM5()

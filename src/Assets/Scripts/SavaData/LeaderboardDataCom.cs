@@ -44,7 +44,7 @@ namespace Assets.Scripts.SavaData
         private LeaderboardDataCom()
         {
             string dataPath = Application.persistentDataPath + "/LeaderboardData.fun";
-            Debug.Log(Application.persistentDataPath + "/LeaderboardData.fun");
+            Debug.Log(dataPath);
             if (File.Exists(dataPath))
             {
                 BinaryFormatter bf = new BinaryFormatter();
@@ -68,9 +68,9 @@ namespace Assets.Scripts.SavaData
             int rank = GetRank(cnt);
             if(rank<= 10)
             {
-                PlayerEntryData TData = new PlayerEntryData("player", true, rank, cnt);
-                data.Add(TData);
-                TData.name = "player" + data.Count;
+                PlayerEntryData entry = new PlayerEntryData("player", true, rank, cnt);
+                data.Add(entry);
+                entry.name = "player" + data.Count;
                 UpdateRank();
                 SaveData();
                 return rank;
@@ -85,29 +85,29 @@ namespace Assets.Scripts.SavaData
 
         public int GetRank(int cnt)
         {
-            List<int> tempRank = new List<int>();
-            int return_cnt = 0;
+            List<int> sortedScores = new List<int>();
+            int rank = 0;
             for (int i = 0; i < data.Count; i++)
             {
-                tempRank.Add(data[i].cnt);
+                sortedScores.Add(data[i].cnt);
             }
-            tempRank.Sort((x, y) => -x.CompareTo(y));
-            for (int i = 0; i < (tempRank.Count); i++)
+            sortedScores.Sort((x, y) => -x.CompareTo(y));
+            for (int i = 0; i < sortedScores.Count; i++)
             {
-                if (tempRank[i] < cnt)
+                if (sortedScores[i] < cnt)
                 {
-                    return_cnt = i;
+                    rank = i;
                     break;
                 }
-                else if (i == (tempRank.Count - 1))
+                else if (i == (sortedScores.Count - 1))
                 {
-                    return_cnt = i + 1;
+                    rank = i + 1;
                 }
             }
-            return_cnt++;
-            Debug.Log("return_cnt = " + return_cnt);
+            rank++;
+            Debug.Log("rank = " + rank);
          
-            return return_cnt;
+            return rank;
         }
 
         protected void UpdateRank()

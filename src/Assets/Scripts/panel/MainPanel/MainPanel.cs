@@ -350,7 +350,7 @@ namespace Assets.Scripts.panel.MainPanel
         {
             if (scroll)
             {
-                TSingleton<EventManager>.Instance.SendEvent((EventType.UI_OnNumberScroll), score);
+                TSingleton<EventManager>.Instance.SendEvent(EventType.UI_OnNumberScroll, score);
             }
             else
             {
@@ -794,7 +794,7 @@ namespace Assets.Scripts.panel.MainPanel
         }
 
         // tips显示
-        public void ShowTipsGrid(List<int> grid)
+        public void ShowTipsGrid(List<int> gridIndexList)
         {
             // 清除之前
             HideTipsGrid();
@@ -804,9 +804,9 @@ namespace Assets.Scripts.panel.MainPanel
                 var tex2D = TSingleton<ResourceManager>.Instance.LoadResource("Images/TipsGrid", typeof(Texture2D)) as Texture2D;
                 this.TipsSprite = Sprite.Create(tex2D, new Rect(0, 0, tex2D.width, tex2D.height), new Vector2(0.5f, 0.5f));
             }
-            for (int i = 0; i < grid.Count; ++i)
+            for (int i = 0; i < gridIndexList.Count; ++i)
             {
-                var gridObj = this.GetGridObj(grid[i]);
+                var gridObj = this.GetGridObj(gridIndexList[i]);
                 gridObj.GetComponent<Image>().sprite = this.TipsSprite;
                 this.TipsGridObjList.Add(gridObj);
             }
