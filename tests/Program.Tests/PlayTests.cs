@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Jobs 3 to 9 of DESIGN.md, played through the example from a saved game (cubes Blue_Yellow_Red, then Red_Blue_Yellow).</summary>
+    /// <summary>Placing cubes, clearing, undo, hints, game over, a new game and saved progress, played through the example from a saved game (cubes Blue_Yellow_Red, then Red_Blue_Yellow).</summary>
     public class PlayTests
     {
         // A valid cube net; with Blue_Yellow_Red it paints 20 B, 29 Y, 38 B, 47 Y, 19 R, 21 R.
