@@ -10,16 +10,16 @@ namespace Assets.Scripts.Logic
 {
     public class ChessBoard
     {
-        private int rowNum;                                 // 列数
-        private int colNum;                                 // 行数
+        private int colNum;                                 // 列数
+        private int rowNum;                                 // 行数
         private int totalNum;                               // 总数
         private List<Grid> gridList = new List<Grid>();     // 存储所有格子
 
-        public ChessBoard(int _rowNum, int _colNum)
+        public ChessBoard(int _colNum, int _rowNum)
         {
-            rowNum = _rowNum;
             colNum = _colNum;
-            totalNum = rowNum * colNum;
+            rowNum = _rowNum;
+            totalNum = colNum * rowNum;
             for (int index = 0; index < totalNum; index++)
             {
 				gridList.Add(new Grid(index));
@@ -93,8 +93,8 @@ namespace Assets.Scripts.Logic
 
         public int GetGridIndexByDir(int gridIndex, GridDirection dir)
         {
-            int _y = gridIndex / rowNum; // row
-            int _x = gridIndex % rowNum; // col
+            int _y = gridIndex / colNum; // row
+            int _x = gridIndex % colNum; // col
             switch (dir)
             {
                 case GridDirection.Up:
@@ -110,17 +110,17 @@ namespace Assets.Scripts.Logic
                     _x += 1;
                     break;
             }
-            if (_x < 0 || _x >= rowNum
-                || _y < 0 || _y >= colNum)
+            if (_x < 0 || _x >= colNum
+                || _y < 0 || _y >= rowNum)
                 return -1;
 
-            return _y * rowNum + _x;
+            return _y * colNum + _x;
         }
 
         public Tuple<int, int> GetRowColIndex(int gridIndex)
         {
-            int _x = gridIndex % rowNum;
-            int _y = gridIndex / rowNum;
+            int _x = gridIndex % colNum;
+            int _y = gridIndex / colNum;
             return new Tuple<int, int>(_x, _y);
         }
 
@@ -273,11 +273,11 @@ namespace Assets.Scripts.Logic
             foreach (var border in tempBorders)
             {
                 if (border.x >= 0
-                    && border.x < rowNum
+                    && border.x < colNum
                     && border.y >= 0
-                    && border.y < colNum)
+                    && border.y < rowNum)
                 {
-                    borders.Add(rowNum * border.y + border.x);
+                    borders.Add(colNum * border.y + border.x);
                 }
             }
             foreach (var border in borders)
