@@ -106,16 +106,16 @@ namespace FrameWork {
 		/// </summary>
 		public static long GetTimeStamp( bool isSecond = true ) {
 			TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
-			long ms;
+			long timeStamp;
 			if (isSecond) {
 				// Convert rounds to the nearest whole value instead of truncating, so 1.6 s
 				// becomes 2.
-				ms = Convert.ToInt64(ts.TotalSeconds);
+				timeStamp = Convert.ToInt64(ts.TotalSeconds);
 			} else {
-				ms = Convert.ToInt64(ts.TotalMilliseconds);
+				timeStamp = Convert.ToInt64(ts.TotalMilliseconds);
 			}
 
-			return ms;
+			return timeStamp;
 		}
 	}
 }

@@ -316,10 +316,10 @@ namespace Assets.Scripts.Logic
 
         //DFS-Automatic path-finding
         //protect maximum depth is six.
-        private bool FindPathList(int deep, int curIndex, int destIndex, List<GridDirection> pathList, ref List<int> hasSelectIndexList)
+        private bool FindPathList(int depth, int curIndex, int destIndex, List<GridDirection> pathList, ref List<int> hasSelectIndexList)
         {
             //1 超过格子属性---回退
-            if (deep >= 6)
+            if (depth >= 6)
             {
                 return false;
             }
@@ -340,7 +340,7 @@ namespace Assets.Scripts.Logic
                 if (chessBoard.FindGrid(dfsGridIndex) != null && hasSelectIndexList.Contains(dfsGridIndex))
                 {
                     pathList.Add(dir);
-                    if(FindPathList(deep + 1, dfsGridIndex, destIndex, pathList, ref hasSelectIndexList))
+                    if(FindPathList(depth + 1, dfsGridIndex, destIndex, pathList, ref hasSelectIndexList))
                     {
                         //如果被子查找过程中找到了方块索引，那么执行回退
                         //标志着当前方向就是通向路径图的基本方向

@@ -441,7 +441,7 @@ namespace Assets.Scripts.panel.MainPanel
             // nextCubeObj飞行
             GameObject flyObj = Instantiate(nextCubeObj, base.gameObject.transform);
             RectTransform flyTransform = flyObj.GetComponent<RectTransform>();
-            Vector2 cubeSize = flyObj.GetComponent<RectTransform>().sizeDelta;
+            Vector2 cubeSize = flyTransform.sizeDelta;
             // 解决 闭包问题
             List<SelectGrid> clonedSelectGridList = new List<SelectGrid>();
             foreach (var selectGrid in selectGridList)
